@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Networking;
+
+public class PanelNavegacionScr : MonoBehaviour{
+
+    public GameObject BotonAutorizarListas;
+
+    void Awake()
+    {
+        if (BotonAutorizarListas != null)
+            BotonAutorizarListas.gameObject.SetActive(SesionScr.NivelAdmin == 2);
+    }
+
+    void Start(){
+    }
+
+    void Update(){
+    }
+}
