@@ -12,7 +12,7 @@ public static class SesionScr{
 
     public static Clase ClaseSeleccionada;
 
-    public static bool TesteandoLocal = false;
+    public static bool TesteandoLocal = true;
     public static readonly string UrlBase = TesteandoLocal ? "http://localhost/EmoTICXmanager/" : "https://admin.webapp-colegios.example/";
     public static byte NivelAdmin = 0;
     public static string NombreAdmin = "SuperAdmin";
