@@ -61,8 +61,8 @@ namespace UnityEngine
         private static AsyncOperation cargaPedida;
         private static readonly Stopwatch reloj = Stopwatch.StartNew();
 
-        /// <summary>True while a coroutine waits or a scene is to be loaded.</summary>
-        public static bool Ocupado => Corrutinas.Count > 0 || escenaPedida != null;
+        /// <summary>True while a coroutine waits, a scene is to be loaded or a behaviour awaits its Start.</summary>
+        public static bool Ocupado => Corrutinas.Count > 0 || escenaPedida != null || Activos().Any(b => !b.iniciado);
 
         /// <summary>Every component of that type in the scene, shown or hidden, in hierarchy order.</summary>
         public static T[] Componentes<T>()

@@ -12,7 +12,7 @@ namespace UnityEngine
         public string name => gameObject.name;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentsInChildren<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
 
         /// <summary>The object itself first, then each parent up to the root.</summary>
@@ -80,6 +80,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => componentes.OfType<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponents<T>() => componentes.OfType<T>().ToArray();
         public Component GetComponent(Type tipo) => componentes.FirstOrDefault(tipo.IsInstanceOfType);
 
