@@ -89,6 +89,14 @@ public class ProfeAlumnosScr : MonoBehaviour
             Image[] images = panelGO.GetComponentsInChildren<Image>();
             pa.BarraProgreso = images[4];
 
+            // The first Button deletes and the second edits; pa is declared inside the loop, so
+            // each listener hands on its own row.
+            Button[] botones = panelGO.GetComponentsInChildren<Button>();
+            pa.BotonBorrar = botones[0];
+            pa.BotonEditar = botones[1];
+            pa.BotonBorrar.onClick.AddListener(() => OnBotonBorrarClick(pa));
+            pa.BotonEditar.onClick.AddListener(() => OnBotonEditarClick(pa));
+
             PanelesAlumnos.Add(pa);
         }
 
