@@ -37,6 +37,8 @@ public class Datos
 public static class Servidor
 {
     public static Datos D { get; private set; }
+    /// <summary>While set, every script fails as PHP does when the database can't be reached.</summary>
+    public static bool SinBaseDeDatos;
     private static readonly Dictionary<string, int> sesiones = new Dictionary<string, int>();
     private static HttpListener escucha;
 
@@ -64,6 +66,7 @@ public static class Servidor
             string json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "datos.json"));
             D = JsonSerializer.Deserialize<Datos>(json, new JsonSerializerOptions { IncludeFields = true });
             sesiones.Clear();
+            SinBaseDeDatos = false;
         }
         if (escucha != null) return;
         escucha = new HttpListener();
@@ -106,6 +109,7 @@ public static class Servidor
     /// <summary>The reply to one script; null for a script it doesn't have.</summary>
     public static string Responder(string script, NameValueCollection f)
     {
+        if (SinBaseDeDatos) return "<br />\n<b>Warning</b>:  mysqli_connect(): No se puede conectar con la base de datos<br />";
         if (script == "EmoAdmLoginGET_V2.php")
         {
             Cuenta c = D.Cuentas.FirstOrDefault(c => Igual(c.Email, f["email"]) && c.Password == f["password"]);
