@@ -1,4 +1,5 @@
 // Stand-in for Unity: the UI controls, their events and the event system's selection.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -41,7 +42,10 @@ namespace UnityEngine.UI
     public class Image : Behaviour
     {
         public Color color = Color.white;
-        public float fillAmount = 1f;
+        private float relleno = 1f;
+
+        /// <summary>Kept between 0 and 1, as Unity does.</summary>
+        public float fillAmount { get => relleno; set => relleno = Math.Clamp(value, 0f, 1f); }
     }
 
     /// <summary>Navigation is explicit: the host links each control to the ones above and below it.</summary>
