@@ -97,7 +97,16 @@ public static class Servidor
         using (StreamReader r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
         {
             NameValueCollection f = HttpUtility.ParseQueryString(r.ReadToEnd());
-            lock (sesiones) respuesta = Responder(Path.GetFileName(ctx.Request.Url.AbsolutePath), f);
+            try
+            {
+                lock (sesiones) respuesta = Responder(Path.GetFileName(ctx.Request.Url.AbsolutePath), f);
+            }
+            catch (Exception e)
+            {
+                // As PHP would, a failed script answers with an error page and the server goes on.
+                ctx.Response.StatusCode = 500;
+                respuesta = "<br />\n<b>Fatal error</b>: " + e.Message + "<br />";
+            }
         }
         if (respuesta == null) ctx.Response.StatusCode = 404;
         byte[] cuerpo = Encoding.UTF8.GetBytes(respuesta ?? "");
@@ -169,7 +178,7 @@ public static class Servidor
             case "EmoAdmClasesGET_V2.php":
                 return Clases(D.Clases.Where(c => c.IdColegio == Entero(f["IdColegio"])));
             case "EmoAdmClasesProfeGET.php":
-                string email = D.Cuentas.First(c => c.Id == idSesion).Email;
+                string email = D.Cuentas.FirstOrDefault(c => c.Id == idSesion)?.Email;
                 return Clases(D.Clases.Where(c => D.Autorizados.Any(a => a.IdClase == c.Id && Igual(a.Email, email) && a.Habilitado == 1 && a.EsProfesor == 1)));
 
             case "EmoAdmUsuariosGET_V2.php":
