@@ -94,21 +94,32 @@ public static class Program
     private static GameObject Objeto(string nombre) =>
         Escenas.Objetos.TryGetValue(nombre, out GameObject obj) ? obj : throw new ArgumentException("no hay " + nombre);
 
-    /// <summary>The scene's name, each shown Text, each shown row with its pressable buttons, and the shown Canvases.</summary>
+    /// <summary>
+    /// The scene's name, each shown Text (the focused one marked), the shown buttons (a greyed one marked),
+    /// each shown row with its pressable buttons, colour and progress, and the shown Canvases.
+    /// </summary>
     private static void Mostrar()
     {
         Console.WriteLine("== " + Motor.EscenaActual + " ==");
+        string Foco(GameObject obj) => obj == EventSystem.current.currentSelectedGameObject ? " ◂" : "";
         foreach (var (nombre, obj) in Escenas.Objetos.Select(o => (o.Key, o.Value)))
         {
             Text texto = obj.GetComponentInChildren<Text>();
-            if (obj.GetComponent<InputField>() != null && texto != null) Console.WriteLine(nombre + ": " + texto.text.Replace("\n", " / "));
+            if (obj.GetComponent<InputField>() != null && texto != null) Console.WriteLine(nombre + ": " + texto.text.Replace("\n", " / ") + Foco(obj));
         }
+        var mandos = Escenas.Objetos.Where(o => o.Value.activeInHierarchy && (o.Value.GetComponent<Button>() != null || o.Value.GetComponent<Behaviour>() == null))
+            .Select(o => o.Key + (o.Value.GetComponent<Button>()?.interactable == false ? "(gris)" : "") + Foco(o.Value));
+        Console.WriteLine("botones: " + string.Join(" ", mandos));
         int n = 0;
         foreach (GameObject fila in Escenas.Filas.Where(f => f.activeInHierarchy))
         {
             string textos = string.Join(" | ", fila.GetComponentsInChildren<Text>().Select(t => t.text));
             string botones = string.Join(" ", fila.GetComponentsInChildren<Button>().Select((b, i) => b.interactable ? i.ToString() : null).Where(b => b != null));
-            Console.WriteLine("fila " + n++ + ": " + textos + "  [botones " + botones + "]");
+            Color color = fila.GetComponent<Image>().color;
+            float progreso = fila.GetComponentsInChildren<Image>().Last().fillAmount;
+            Console.WriteLine("fila " + n++ + ": " + textos + "  [botones " + botones + "]"
+                + (color.Equals(Color.white) ? "" : $"  color #{(int)Math.Round(color.r * 255):X2}{(int)Math.Round(color.g * 255):X2}{(int)Math.Round(color.b * 255):X2}")
+                + (progreso < 1 ? $"  progreso {progreso * 100:0}%" : ""));
         }
         foreach (string canvas in Escenas.Objetos.Where(o => o.Value.activeInHierarchy && o.Value.GetComponent<Canvas>() != null).Select(o => o.Key))
             Console.WriteLine("(" + canvas + " abierto)");
