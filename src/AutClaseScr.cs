@@ -247,8 +247,8 @@ public class AutClaseScr : MonoBehaviour {
 			PanelesAuth[pos].TextEmail.text = Auths[i].Email;
             // Teachers (Rol 1) get a pink row and everyone else a cyan one.
             PanelesAuth[pos].TextEmail.GetComponentInParent<Image>().color = Auths[i].Rol == 1 ? new Color ( 1, 0.875F, 1 ) : new Color( 0.75F, 1, 1 )  ;
-            PanelesAuth[pos].BotonEditar.interactable = true;
-            PanelesAuth[pos].BotonBorrar.interactable = true;
+            PanelesAuth[pos].BotonEditar.interactable = SesionScr.NivelAdmin == 2;
+            PanelesAuth[pos].BotonBorrar.interactable = SesionScr.NivelAdmin == 2;
 			pos ++;
 		}
 		// Hides the panels left over on a short last page.

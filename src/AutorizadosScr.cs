@@ -337,8 +337,8 @@ public class AutorizadosScr : MonoBehaviour
 			PanelesAuth[panelId].TextEmail.text = Auths[id].Email;
 			PanelesAuth[panelId].TextHabilitado.text = Auths[id].Habilitado ? "ACTIVO" : "INACTIVO";
 
-			PanelesAuth[panelId].BotonEditar.interactable = true;
-			PanelesAuth[panelId].BotonBorrar.interactable = true;
+			PanelesAuth[panelId].BotonEditar.interactable = SesionScr.NivelAdmin == 2;
+			PanelesAuth[panelId].BotonBorrar.interactable = SesionScr.NivelAdmin == 2;
 			panelId++;
 		}
 

@@ -22,6 +22,10 @@ public class AutorizadosTests : Prueba
         Escribir("FiltroEmail", "FAMILIA.R");
         Pulsar<AutorizadosScr>(s => s.PulsarBotonBuscar());
         Assert.Equal(new[] { "familia.ruiz@correo.test" }, Columna());
+        Assert.True(Boton(0, 0).interactable && Boton(0, 1).interactable);
+
+        Abrir(Admin);
+        Assert.False(Boton(0, 0).interactable || Boton(0, 1).interactable);
     }
 
     [Fact]
@@ -98,6 +102,11 @@ public class AutClaseTests : Prueba
         Assert.Equal(new[] { "familia.gomez@correo.test", "familia.ruiz@correo.test", "profesor@colegio.test" }, Columna());
         Assert.Equal(new[] { new Color(0.75f, 1, 1), new Color(0.75f, 1, 1), new Color(1, 0.875f, 1) },
             Filas().Select(f => f.GetComponent<UnityEngine.UI.Image>().color));
+        Assert.True(Boton(0, 0).interactable && Boton(0, 1).interactable);
+
+        Entrar(Admin);
+        Cargar("EscenaAutClase");
+        Assert.False(Boton(0, 0).interactable || Boton(0, 1).interactable);
     }
 
     [Fact]
