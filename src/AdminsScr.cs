@@ -281,11 +281,13 @@ public class AdminsScr : MonoBehaviour
         if (respuesta.Length == 0)
         {
             MostrarSinResultados();
+            TextTop100.gameObject.SetActive(false);
             // En realidad sería más lógico await return u otra cosa pero así aprovecho el numpagina por defecto y cargo valor default en panel Textoptop100
         }
 
-        // Control de errores en el servidor
-        if (respuesta.StartsWith("<br"))
+        // Control de errores en el servidor: any reply that isn't records, such as an error page,
+        // a session message or the "ERROR" of AccesoDB_Post
+        if (respuesta.Length > 0 && !respuesta.StartsWith("ID:"))
         {
             respuesta = string.Empty;
             TextTop100.text = "Error inesperado al buscar admins.";
@@ -330,7 +332,7 @@ public class AdminsScr : MonoBehaviour
             TextTop100.text = "Mostrando únicamente los " + 100 + " primeros resultados. Concrete más los filtros de búsqueda.";
             TextTop100.gameObject.SetActive(true);
         }
-        // -100 y además datos obtenidos (si no mantenemos el previo)
+        // -100 y además datos obtenidos (si no, mantenemos el error o lo ya ocultado)
         else if (respuesta.Length > 0)
         {
             TextTop100.gameObject.SetActive(false);

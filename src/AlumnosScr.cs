@@ -178,9 +178,10 @@ public class AlumnosScr : MonoBehaviour {
             MostrarSinResultados();
         }
         bool errorBusqueda = false;
-        // A reply starting with "<br" is treated as a server error page: the text is cleared so
-        // the list ends up empty and the error label stays visible.
-        if (respuesta.StartsWith("<br")) {
+        // A reply that isn't records (a server error page, or the "ERROR" of AccesoDB_Post) is
+        // treated as an error: the text is cleared so the list ends up empty and the error label
+        // stays visible.
+        if (respuesta.Length > 0 && !respuesta.StartsWith("ID:")) {
             respuesta = string.Empty;
             TextTop100.text = "Error inesperado al buscar alumnos.";
             TextTop100.gameObject.SetActive(true);

@@ -190,10 +190,11 @@ public class AutClaseScr : MonoBehaviour {
 		BotonBuscar.interactable = true;
         if( respuesta.Length == 0 ) {
             MostrarSinResultados();
+            TextTop100.gameObject.SetActive(false);
         }
-        // A reply starting with "<br" is an error page, not data. Emptying it makes the parsing
-        // below add nothing.
-        if ( respuesta.StartsWith("<br") ) {
+        // A reply that isn't records (an error page, or the "ERROR" of AccesoDB_Post) is not
+        // data. Emptying it makes the parsing below add nothing.
+        if ( respuesta.Length > 0 && !respuesta.StartsWith("EMAIL:") ) {
             respuesta = String.Empty;
             TextTop100.text = "Error inesperado al buscar colegios.";
             TextTop100.gameObject.SetActive(true);

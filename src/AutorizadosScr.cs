@@ -250,10 +250,11 @@ public class AutorizadosScr : MonoBehaviour
 		{
 			// Ninguna coincidencia, limpiar las líneas
 			MostrarSinResultados();
+			TextTop100.gameObject.SetActive(false);
 		}
 
-		// Error inesperado!
-		if (respuesta.StartsWith("<br"))
+		// Error inesperado! Any reply that isn't records, such as an error page.
+		if (respuesta.Length > 0 && !respuesta.StartsWith("EMAIL:"))
 		{
 			respuesta = string.Empty;
 			TextTop100.text = "Error inesperado al buscar colegios.";

@@ -122,6 +122,8 @@ public class ClasesScr : MonoBehaviour
     {
         // Records are split by "||" and fields by '|', in the order ID, NOMBRE, IDCOLEGIO, COLEGIO.
         Clases = new List<Clase>();
+        // A reply that isn't records, such as an error page, lists no class.
+        if (!respuesta.StartsWith("ID:")) respuesta = string.Empty;
         foreach (string dataClase in respuesta.Split(new string[] { "||" }, StringSplitOptions.None))
         {
             if (dataClase.Length == 0)

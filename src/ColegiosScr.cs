@@ -266,17 +266,19 @@ public class ColegiosScr : MonoBehaviour
     void BuscarColegios_Callback(string respuesta)
     {
         BotonBuscar.interactable = true;
-        // An empty reply hides the panels but does not return. The parse below then gives an empty
-        // list and, with more than one panel, page "1 / 1". TextTop100 keeps its previous state.
+        // An empty reply hides the panels and TextTop100 but does not return. The parse below then
+        // gives an empty list and, with more than one panel, page "1 / 1".
         if (respuesta.Length == 0)
         {
             //no hay resultados en esta busqueda
             MostrarSinResultados();
+            TextTop100.gameObject.SetActive(false);
         }
 
-        // A reply starting with "<br" is taken as a server error. It is blanked so the list comes
-        // out empty, and the error shows in TextTop100.
-        if(respuesta.StartsWith("<br"))
+        // A reply that isn't records (an error page, or the "ERROR" of AccesoDB_Post) is taken as
+        // a server error. It is blanked so the list comes out empty, and the error shows in
+        // TextTop100.
+        if(respuesta.Length > 0 && !respuesta.StartsWith("ID:"))
         {
             respuesta = string.Empty;
             TextTop100.text = "Error inesperado al buscar colegios.";

@@ -69,11 +69,13 @@ public class GeneradorInformesScr : MonoBehaviour
         Debug.Log(respuesta);
         if (respuesta.Length == 0)
             return;
-        else if(respuesta.StartsWith("<br"))
+        // A reply that isn't students (an error page, or the "ERROR" of AccesoDB_Post) writes no
+        // report.
+        else if(!respuesta.StartsWith("NOMBRE:"))
         {
-            respuesta = string.Empty;
             TextFeedback.text = "Error inesperado al generar informe.";
             TextFeedback.gameObject.SetActive(true);
+            return;
         }
         var alumnos = new System.Collections.Generic.List<AlumnoFull>();
         // Students are separated by "||" and fields within a student by "|". Empty pieces, such as

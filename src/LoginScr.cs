@@ -107,7 +107,8 @@ public class LoginScr : MonoBehaviour
             return;
         }
 
-        if (respuesta.StartsWith("<br"))
+        // Any other reply that isn't the record, such as an error page, is a failure.
+        if (!respuesta.StartsWith("ID:"))
         {
             ErrorDeConexion();
             return;

@@ -224,13 +224,15 @@ public class ProfeAlumnosScr : MonoBehaviour
         Debug.Log(respuesta);
         if (respuesta.Length == 0) MostrarSinResultados();
 
-        // A response starting with "<br" is treated as an error, and the list is emptied.
-        if (respuesta.StartsWith("<br"))
+        // A response that isn't records, such as an error page, is treated as an error, and the
+        // list is emptied.
+        bool errorBusqueda = false;
+        if (respuesta.Length > 0 && !respuesta.StartsWith("ID:"))
         {
             respuesta = string.Empty;
             TextTop100.text = "Error inesperado al buscar alumnos.";
             TextTop100.gameObject.SetActive(true);
-
+            errorBusqueda = true;
         }
 
         // Records are separated by "||" and fields by "|", each written as KEY:value. An empty
@@ -271,7 +273,7 @@ public class ProfeAlumnosScr : MonoBehaviour
         Alumnos = Alumnos.OrderBy(p => p.NombreAlumno).ToList();
 
         //GESTIÓN DE PÁGINAS
-        TextTop100.gameObject.SetActive(false);
+        TextTop100.gameObject.SetActive(errorBusqueda);
         numPagina = 1;
         // Rounds up, and gives 1 for an empty list because integer division truncates toward zero:
         // 0 students gives (-1)/10+1 = 1, and 25 students with 10 panels gives 24/10+1 = 3. It

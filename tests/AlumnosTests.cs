@@ -84,6 +84,12 @@ public class AlumnosTests : Prueba
     public void ElInformeDeLaClase()
     {
         Abrir(Admin, "EscenaAlumnos");
+        Servidor.SinBaseDeDatos = true;
+        Pulsar<AlumnosScr>(s => s.PulsarGenerarInforme());
+        Assert.Equal("Error inesperado al generar informe.", Texto("TextFeedback"));
+        Assert.False(Directory.Exists(Path.Combine(Carpeta, "Reportes")));
+
+        Servidor.SinBaseDeDatos = false;
         Pulsar<AlumnosScr>(s => s.PulsarGenerarInforme());
         string[] lineas = Informe();
         Assert.Equal(new[] { "COLEGIO:;CEIP Los Olivos", "CURSO:;1º ESO A" }, lineas.Take(2));
