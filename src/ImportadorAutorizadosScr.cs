@@ -12,7 +12,7 @@ public class ImportadorAutorizadosScr : MonoBehaviour{
     public Text TextEditStatus;
 
     private bool Importando, UltiGuardadoCompleto;
-    private List<string> emailsYaExisten, emailsErroneos;
+    private List<string> emailsYaExisten, emailsErroneos, emailsFallidos;
     private string ultimoEmail;
 
     // Se importan las listas de emails con autorización para accesder a la webapp admin (en Listados\EmailsAutorizados.txt)
@@ -23,65 +23,75 @@ public class ImportadorAutorizadosScr : MonoBehaviour{
         Importando = true;
         emailsYaExisten = new List<string>();
         emailsErroneos = new List<string>();
+        emailsFallidos = new List<string>();
 
         StartCoroutine(GuardarListado());
     }
     IEnumerator GuardarListado()
     {
-        IEnumerable<string> listado = File.ReadLines(Application.dataPath + "/Listados/EmailsAutorizados.txt");
-        int actualIdClase = 1;
-
-        foreach (string l in listado)
+        // El flag se libera también si el listado no se puede leer, para que otra importación pueda empezar
+        try
         {
-            int id;
-            if (Int32.TryParse(l, out id) && id >= 1) // Las líneas con números indican la clase de los emails siguientes
+            IEnumerable<string> listado = File.ReadLines(Application.dataPath + "/Listados/EmailsAutorizados.txt");
+            int actualIdClase = 1;
+
+            foreach (string l in listado)
             {
-                actualIdClase = id;
-            }
-            else if (!string.IsNullOrEmpty(l))
-            {
-                string txt = l.ToLower();
-                if(!Regex.IsMatch(txt, @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$")){
-                    emailsErroneos.Add(txt);
-                    continue;
+                int id;
+                if (Int32.TryParse(l, out id) && id >= 1) // Las líneas con números indican la clase de los emails siguientes
+                {
+                    actualIdClase = id;
                 }
+                else if (!string.IsNullOrEmpty(l))
+                {
+                    string txt = l.ToLower();
+                    if(!Regex.IsMatch(txt, @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$")){
+                        emailsErroneos.Add(txt);
+                        continue;
+                    }
 
-                UltiGuardadoCompleto = false;
-                GuardarEmailAuth(txt, actualIdClase);
+                    UltiGuardadoCompleto = false;
+                    GuardarEmailAuth(txt, actualIdClase);
 
-                while (!UltiGuardadoCompleto)
-                    yield return null;
+                    while (!UltiGuardadoCompleto)
+                        yield return null;
+                }
             }
-        }
 
-        TextEditStatus.gameObject.SetActive(true);
+            TextEditStatus.gameObject.SetActive(true);
 
-        // Se revisa el listado de errores para hacer un log y notificarse en pantalla
-        string logPath = Application.dataPath + "/Listados/Log.txt";
-        string logMetaPath = Application.dataPath + "/Listados/Log.txt.meta";
+            // Se revisa el listado de errores para hacer un log y notificarse en pantalla
+            string logPath = Application.dataPath + "/Listados/Log.txt";
+            string logMetaPath = Application.dataPath + "/Listados/Log.txt.meta";
 
-        if (emailsYaExisten.Count == 0 && emailsErroneos.Count == 0)
-        {
-            TextEditStatus.text = "Todos los emails autorizados correctamente";
-            File.Delete(logPath);
-            File.Delete(logMetaPath);
-        }
-        else
-        {
-            using(StreamWriter w = File.CreateText(logPath))
+            if (emailsYaExisten.Count == 0 && emailsErroneos.Count == 0 && emailsFallidos.Count == 0)
             {
-                foreach (string s in emailsYaExisten)
-                    w.WriteLine(s + " ya está autorizado en esa clase y se ha ignorado");
-
-                foreach (string s in emailsErroneos)
-                    w.WriteLine(s + " no tiene un formato de correo válido y se ha ignorado");
+                TextEditStatus.text = "Todos los emails autorizados correctamente";
+                File.Delete(logPath);
+                File.Delete(logMetaPath);
             }
-            TextEditStatus.text = (emailsYaExisten.Count + emailsErroneos.Count).ToString() + " emails se han ignorado. Ver 'Log.txt'";
+            else
+            {
+                using(StreamWriter w = File.CreateText(logPath))
+                {
+                    foreach (string s in emailsYaExisten)
+                        w.WriteLine(s + " ya está autorizado en esa clase y se ha ignorado");
+
+                    foreach (string s in emailsErroneos)
+                        w.WriteLine(s + " no tiene un formato de correo válido y se ha ignorado");
+
+                    foreach (string s in emailsFallidos)
+                        w.WriteLine(s + " no se ha podido autorizar por un error del servidor");
+                }
+                TextEditStatus.text = (emailsYaExisten.Count + emailsErroneos.Count + emailsFallidos.Count).ToString() + " emails se han ignorado. Ver 'Log.txt'";
+            }
+
+            yield return null;
         }
-
-        Importando = false;
-
-        yield return null;
+        finally
+        {
+            Importando = false;
+        }
     }
     void GuardarEmailAuth(string email, int idClase){
         ultimoEmail = email;
@@ -102,6 +112,8 @@ public class ImportadorAutorizadosScr : MonoBehaviour{
     {
         if(respuesta == "EXISTE")
             emailsYaExisten.Add(ultimoEmail);
+        else if(!Int32.TryParse(respuesta, out _)) // Un número es el alta hecha
+            emailsFallidos.Add(ultimoEmail);
 
         UltiGuardadoCompleto = true;
     }
@@ -112,7 +124,7 @@ public class ImportadorAutorizadosScr : MonoBehaviour{
         string respSesion = "ERROR";
         try
         {
-            UnityWebRequest queryLogin = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest queryLogin = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return queryLogin.SendWebRequest();
             respSesion = queryLogin.downloadHandler.text;
         }

@@ -83,6 +83,16 @@ public class AutorizadosTests : Prueba
         Assert.Equal("Todos los emails autorizados correctamente", Texto("TextEditStatus"));
         Assert.False(File.Exists(Path.Combine(Carpeta, "Listados", "Log.txt")));
         Assert.Contains(Servidor.D.Autorizados, a => a.Email == "nuevo.tres@correo.test" && a.IdClase == 1);
+
+        // A list that can't be read doesn't block the next import, and a save that fails is noted.
+        File.Delete(Path.Combine(Carpeta, "Listados", "EmailsAutorizados.txt"));
+        Pulsar<ImportadorAutorizadosScr>(s => s.ImportarListado());
+        File.WriteAllLines(Path.Combine(Carpeta, "Listados", "EmailsAutorizados.txt"), new[] { "nuevo.cuatro@correo.test" });
+        Servidor.SinBaseDeDatos = true;
+        Pulsar<ImportadorAutorizadosScr>(s => s.ImportarListado());
+        Assert.Equal("1 emails se han ignorado. Ver 'Log.txt'", Texto("TextEditStatus"));
+        Assert.Equal(new[] { "nuevo.cuatro@correo.test no se ha podido autorizar por un error del servidor" },
+            File.ReadAllLines(Path.Combine(Carpeta, "Listados", "Log.txt")));
     }
 }
 
