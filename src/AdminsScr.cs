@@ -426,7 +426,7 @@ public class AdminsScr : MonoBehaviour
 
         //Usuario en formato email
 
-        bool emailValido = Regex.IsMatch(editUsuario, @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
+        bool emailValido = Regex.IsMatch(editUsuario, @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$");
 
         if (string.IsNullOrEmpty(editUsuario) || !emailValido)
         {
@@ -499,7 +499,7 @@ public class AdminsScr : MonoBehaviour
     private void GuardarAdmin()
     {
         // Usuario en formato email
-        bool emailValido = Regex.IsMatch(editUsuario.ToLower(), @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
+        bool emailValido = Regex.IsMatch(editUsuario.ToLower(), @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$");
 
         if (string.IsNullOrEmpty(editUsuario) || !emailValido)
         {
@@ -616,8 +616,9 @@ public class AdminsScr : MonoBehaviour
     {
         // Recuperar botones y ventanas
         EditNombreAdmin.GetComponentInParent<InputField>().interactable = true;
-        EditUsuario.GetComponentInParent<InputField>().interactable = true;
-        EditPassword.GetComponentInParent<InputField>().interactable = true;
+        // As the edit dialog opened them: the user locked, the password unless kept.
+        EditUsuario.GetComponentInParent<InputField>().interactable = false;
+        EditPassword.GetComponentInParent<InputField>().interactable = !editMantenerPassActual;
 
         ToggleEsSuperAdmin.interactable = SesionScr.NivelAdmin == 2;
         BotonGuardar.interactable = true;
@@ -804,7 +805,7 @@ public class AdminsScr : MonoBehaviour
         {
             // Formulario de los datos propios de la sesion del admin
             // Enviar datos
-            UnityWebRequest webRequest = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest webRequest = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return webRequest.SendWebRequest();
 
             result = webRequest.downloadHandler.text;

@@ -473,7 +473,7 @@ public class AlumnosScr : MonoBehaviour {
     IEnumerator AccesoDB_Post(string urlSesionPhp, WWWForm formSesion, Action<string> callback = null) {
         string respuesta = "ERROR";
         try {
-            UnityWebRequest conexionSesion = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest conexionSesion = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             // Request and wait for the desired page.
             yield return conexionSesion.SendWebRequest();
             respuesta = conexionSesion.downloadHandler.text;

@@ -278,7 +278,7 @@ public class AutClaseScr : MonoBehaviour {
             TextEditStatus.text = "Se debe rellenar el email";
             TextEditStatus.gameObject.SetActive(true);
 			return;
-        } else if ( !Regex.IsMatch( filtroEmailClean.ToLower(), @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$" ) ) {
+        } else if ( !Regex.IsMatch( filtroEmailClean.ToLower(), @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$" ) ) {
             TextEditStatus.text = "El formato del email no es válido";
             TextEditStatus.gameObject.SetActive(true);
 			return;
@@ -323,6 +323,7 @@ public class AutClaseScr : MonoBehaviour {
 		int resultado;
         // Any integer reply counts as a successful insert.
         if ( int.TryParse( respuesta, out resultado ) ) {
+            PulsarBotonBuscar();
             CanvasEdit.gameObject.SetActive(false);
             return;
         }
@@ -424,7 +425,7 @@ public class AutClaseScr : MonoBehaviour {
         string value;
         value = "ERROR";
         try {
-            UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return www.SendWebRequest();
             value = www.downloadHandler.text;
         } finally {

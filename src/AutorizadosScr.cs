@@ -434,10 +434,11 @@ public class AutorizadosScr : MonoBehaviour
 
 
 		int resultado;
-		// A numeric reply counts as a successful insert. Unlike update and delete, this does not
-		// refresh the list.
+		// A numeric reply counts as a successful insert. As after update and delete, the list is
+		// searched again.
 		if (Int32.TryParse(respuesta, out resultado))
 		{
+			PulsarBotonBuscar();
 			CanvasEdit.gameObject.SetActive(false);
 		}
 		else // error del servidor!

@@ -193,7 +193,7 @@ public class ClasesScr : MonoBehaviour
         string respuesta = "ERROR";
         try
         {
-            UnityWebRequest request = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest request = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return request.SendWebRequest();
             respuesta = request.downloadHandler.text;
         }

@@ -456,6 +456,7 @@ public class ColegiosScr : MonoBehaviour
         }
         else if(Int32.TryParse(respuesta, out int n))
         {
+            PulsarBotonBuscar();
             CanvasEdit.gameObject.SetActive(false);
             return;
         }
@@ -590,7 +591,7 @@ public class ColegiosScr : MonoBehaviour
         string respuesta = "ERROR";
         try
         {
-            UnityWebRequest request = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest request = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return request.SendWebRequest();
             respuesta = request.downloadHandler.text;
         }

@@ -559,7 +559,7 @@ public class GeneradorInformesScr : MonoBehaviour
         var respuesta = "ERROR";
         try
         {
-            UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return www.SendWebRequest();
             respuesta = www.downloadHandler.text;
         }

@@ -172,7 +172,7 @@ public class LoginScr : MonoBehaviour
 
     private IEnumerator AccesoDB_Post(string urlSesionPhp, WWWForm formSesion, Action<string> callback = null)
     {
-        UnityWebRequest request = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+        using UnityWebRequest request = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
         yield return request.SendWebRequest();
         string respuesta = request.downloadHandler.text;
         callback?.Invoke(respuesta);

@@ -567,7 +567,8 @@ public class ProfeAlumnosScr : MonoBehaviour
 
         EditNombreAlumno.GetComponentInParent<InputField>().interactable = true;
         EditUsuario.GetComponentInParent<InputField>().interactable = true;
-        EditPassword.GetComponentInParent<InputField>().interactable = true;
+        // Locked while the current password is kept, as the toggle left it.
+        EditPassword.GetComponentInParent<InputField>().interactable = !editMantenerPassActual;
 
         BotonGuardar.interactable = true;
         BotonCancelar.interactable = true;

@@ -153,7 +153,7 @@ public class ProfePasswordScr : MonoBehaviour
 
         try
         {
-            UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            using UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return www.SendWebRequest();
 
             respuesta = www.downloadHandler.text;
