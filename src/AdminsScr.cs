@@ -262,7 +262,7 @@ public class AdminsScr : MonoBehaviour
         formSesion.AddField("TokenSesion", SesionScr.TokenSesion);
         formSesion.AddField("Nombre", filtroNombreAdmin);
         formSesion.AddField("Email", filtroUsuario);
-        formSesion.AddField("LimiteResults", 100);
+        formSesion.AddField("LimiteResults", SesionScr.LIMITE_RESULTADOS_QUERIES);
 
         // Llamada al PHP
         BotonBuscar.interactable = false;
@@ -327,9 +327,9 @@ public class AdminsScr : MonoBehaviour
         Admins = Admins.OrderBy(p => p.NombreAdmin).ToList();
 
         //+100 obtenidos en la respuesta
-        if (Admins.Count == 100)
+        if (Admins.Count == SesionScr.LIMITE_RESULTADOS_QUERIES)
         {
-            TextTop100.text = "Mostrando únicamente los " + 100 + " primeros resultados. Concrete más los filtros de búsqueda.";
+            TextTop100.text = "Mostrando únicamente los " + SesionScr.LIMITE_RESULTADOS_QUERIES + " primeros resultados. Concrete más los filtros de búsqueda.";
             TextTop100.gameObject.SetActive(true);
         }
         // -100 y además datos obtenidos (si no, mantenemos el error o lo ya ocultado)

@@ -180,7 +180,7 @@ public class AutClaseScr : MonoBehaviour {
 		formSesion.AddField("TokenSesion", SesionScr.TokenSesion );
         formSesion.AddField("Email", FiltroEmailClean );
         formSesion.AddField("IdClase", SesionScr.ClaseSeleccionada.Id );
-        formSesion.AddField("LimiteResults", 100);
+        formSesion.AddField("LimiteResults", SesionScr.LIMITE_RESULTADOS_QUERIES);
         BotonBuscar.interactable = false;
         StartCoroutine(AccesoDB_Post("EmoAdmAuthGET.php", formSesion, BuscarEmailAuths_Callback));
     }
@@ -212,10 +212,9 @@ public class AutClaseScr : MonoBehaviour {
             }
         }
         Auths = Auths.OrderBy(p=>p.Email).ToList();
-        // 100 is the LimiteResults sent with the search, so an exactly full list may be cut short.
-        // Change both together.
-        if (Auths.Count == 100) {
-            TextTop100.text = "Mostrando únicamente los "+100+" primeros resultados. Concrete más los filtros de búsqueda.";
+        // A list as long as the LimiteResults sent with the search may have been cut short.
+        if (Auths.Count == SesionScr.LIMITE_RESULTADOS_QUERIES) {
+            TextTop100.text = "Mostrando únicamente los "+SesionScr.LIMITE_RESULTADOS_QUERIES+" primeros resultados. Concrete más los filtros de búsqueda.";
             TextTop100.gameObject.SetActive(true);
         } else if ( respuesta.Length > 0 ) {
             TextTop100.gameObject.SetActive(false);

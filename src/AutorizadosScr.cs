@@ -231,7 +231,7 @@ public class AutorizadosScr : MonoBehaviour
 		form.AddField("IdAdmin", SesionScr.IdAdmin);
 		form.AddField("TokenSesion", SesionScr.TokenSesion);
 		form.AddField("Email", filtroEmail);
-		form.AddField("LimiteResults", 100); // Límite de 100 resultados
+		form.AddField("LimiteResults", SesionScr.LIMITE_RESULTADOS_QUERIES); // Límite de 100 resultados
 
 		BotonBuscar.interactable = false;
 		StartCoroutine(AccesoDB_Post("EmoAdmAuthGET.php", form, BuscarEmailAuths_Callback));
@@ -288,9 +288,9 @@ public class AutorizadosScr : MonoBehaviour
 		Auths = Auths.OrderBy(p => p.Email).ToList();
 
 		// Text warning if lot the results
-		if (Auths.Count == 100)
+		if (Auths.Count == SesionScr.LIMITE_RESULTADOS_QUERIES)
 		{
-			TextTop100.text = "Mostrando únicamente los " + 100 + " primeros resultados. Concrete más los filtros de búsqueda.";
+			TextTop100.text = "Mostrando únicamente los " + SesionScr.LIMITE_RESULTADOS_QUERIES + " primeros resultados. Concrete más los filtros de búsqueda.";
 			TextTop100.gameObject.SetActive(true);
 		}
 		else if (respuesta.Length > 0)

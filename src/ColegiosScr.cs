@@ -257,8 +257,7 @@ public class ColegiosScr : MonoBehaviour
         form.AddField("Nombre", nombreLimpio);
         form.AddField("Provincia", provLimpio);
         form.AddField("Localidad", locaLimpio);
-        // This 100 must match the Count == 100 check in BuscarColegios_Callback.
-        form.AddField("LimiteResults", 100);
+        form.AddField("LimiteResults", SesionScr.LIMITE_RESULTADOS_QUERIES);
 
         BotonBuscar.interactable = false;
         StartCoroutine(AccesoDB_Post("EmoAdmColegiosGET_V2.php", form, BuscarColegios_Callback));
@@ -312,9 +311,9 @@ public class ColegiosScr : MonoBehaviour
         Colegios = Colegios.OrderBy(p => p.Nombre).ToList();
         // Exactly 100 rows is taken as the server limit being reached, so the user is asked to
         // narrow the filters.
-        if (Colegios.Count == 100)
+        if (Colegios.Count == SesionScr.LIMITE_RESULTADOS_QUERIES)
         {
-            TextTop100.text = "Mostrando únicamente los " + 100 + " primeros resultados. Concrete más los filtros de búsqueda.";
+            TextTop100.text = "Mostrando únicamente los " + SesionScr.LIMITE_RESULTADOS_QUERIES + " primeros resultados. Concrete más los filtros de búsqueda.";
             TextTop100.gameObject.SetActive(true);
         }
         else if(respuesta.Length > 0)
