@@ -652,11 +652,11 @@ public class AdminsScr : MonoBehaviour
         string caracteresEspeciales = "!@#$%+=";
         // 1-2 special characters plus 2-3 digits leave 5-7 letters out of 10. That keeps the
         // result within the 8-20 length and character rules checked in PulsarBotonGuardar.
-        int caracterEspecialSegun = SiguienteAleatorio(random, 1, 3);
+        int numEspeciales = SiguienteAleatorio(random, 1, 3);
         
         // Digits 0 and 1 and the letters i, l and o are left out of these sets.
         string caracteresNumericos = "23456789";
-        int caracterNumericosSegun = SiguienteAleatorio(random, 2, 4);
+        int numNumericos = SiguienteAleatorio(random, 2, 4);
 
         string caracteresAlfa = "abcdefghjkmnpqrstuvwxyz";
         
@@ -670,7 +670,7 @@ public class AdminsScr : MonoBehaviour
         }
 
         // Caracteres Especiales
-        for (int i = 0; i < caracterEspecialSegun; i++)
+        for (int i = 0; i < numEspeciales; i++)
         {
             char charEspecial = caracteresEspeciales[SiguienteAleatorio(random, 0, caracteresEspeciales.Length)];
             int posicion = posiciones[SiguienteAleatorio(random, 0, posiciones.Count)];
@@ -681,12 +681,12 @@ public class AdminsScr : MonoBehaviour
         }
 
         // Caracteres Numericos
-        for (int i = 0; i < caracterNumericosSegun; i++)
+        for (int i = 0; i < numNumericos; i++)
         {
-            char charEspecial = caracteresNumericos[SiguienteAleatorio(random, 0, caracteresNumericos.Length)];
+            char charNumerico = caracteresNumericos[SiguienteAleatorio(random, 0, caracteresNumericos.Length)];
             int posicion = posiciones[SiguienteAleatorio(random, 0, posiciones.Count)];
             posiciones.Remove(posicion);
-            password[posicion] = charEspecial;
+            password[posicion] = charNumerico;
         }
       
         // Caracteres Alfabeto
@@ -696,10 +696,7 @@ public class AdminsScr : MonoBehaviour
             int posicion = posiciones[SiguienteAleatorio(random, 0, posiciones.Count)];
             posiciones.Remove(posicion);
 
-            int mayusculasSegun = SiguienteAleatorio(random, 0, 2);
-            char chatAdd = (mayusculasSegun == 0) ? charAlfa : charAlfa.ToString().ToUpper()[0];
-
-            password[posicion] = chatAdd;
+            password[posicion] = (SiguienteAleatorio(random, 0, 2) == 0) ? charAlfa : charAlfa.ToString().ToUpper()[0];
         }
 
         string passString = new string(password);

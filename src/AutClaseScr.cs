@@ -174,11 +174,11 @@ public class AutClaseScr : MonoBehaviour {
     private void BuscarAuths() {
         // '|' and ':' are the separators of the reply format, so they are replaced with spaces
         // before being sent as a filter.
-        string FiltroEmailClean = FiltroEmail.text.Replace( '|', ' ' ).Replace( ':', ' ' );
+        string filtroEmail = FiltroEmail.text.Replace( '|', ' ' ).Replace( ':', ' ' );
 		WWWForm formSesion = new WWWForm();
 		formSesion.AddField("IdAdmin", SesionScr.IdAdmin );
 		formSesion.AddField("TokenSesion", SesionScr.TokenSesion );
-        formSesion.AddField("Email", FiltroEmailClean );
+        formSesion.AddField("Email", filtroEmail );
         formSesion.AddField("IdClase", SesionScr.ClaseSeleccionada.Id );
         formSesion.AddField("LimiteResults", SesionScr.LIMITE_RESULTADOS_QUERIES);
         BotonBuscar.interactable = false;

@@ -378,9 +378,9 @@ public class ColegiosScr : MonoBehaviour
 
     void MostrarSinResultados()
     {
-        foreach (PanelColegio PanC in PanelesColegios)
+        foreach (PanelColegio panel in PanelesColegios)
         {
-            PanC.Panel.SetActive(false);
+            panel.Panel.SetActive(false);
         }
     }
     #endregion

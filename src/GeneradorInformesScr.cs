@@ -248,9 +248,9 @@ public class GeneradorInformesScr : MonoBehaviour
     /// <summary>
     /// Any territory other than 1, 2 or 3 falls through to territory 4.
     /// </summary>
-    string InterpretarRepes(byte terrritorio, AlumnoFull alumno)
+    string InterpretarRepes(byte territorio, AlumnoFull alumno)
     {
-        switch (terrritorio)
+        switch (territorio)
         {
             case 1:
                 return FormatearRepes(alumno.N1Ej1Veces, alumno.N1Ej2Veces, alumno.N1Ej3Veces, alumno.N1Ej4Veces,

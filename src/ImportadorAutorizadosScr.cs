@@ -121,16 +121,16 @@ public class ImportadorAutorizadosScr : MonoBehaviour{
     // Lanza la query POST y pasa siempre la respuesta (o "ERROR") al callback
     IEnumerator AccesoDB_Post(string urlSesionPhp, WWWForm formSesion, Action<string> callback = null)
     {
-        string respSesion = "ERROR";
+        string respuesta = "ERROR";
         try
         {
-            using UnityWebRequest queryLogin = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
-            yield return queryLogin.SendWebRequest();
-            respSesion = queryLogin.downloadHandler.text;
+            using UnityWebRequest webRequest = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
+            yield return webRequest.SendWebRequest();
+            respuesta = webRequest.downloadHandler.text;
         }
         finally
         {
-            if (callback != null) callback(respSesion);
+            if (callback != null) callback(respuesta);
         }
     }
 }

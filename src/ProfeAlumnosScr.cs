@@ -237,18 +237,18 @@ public class ProfeAlumnosScr : MonoBehaviour
 
         // Records are separated by "||" and fields by "|", each written as KEY:value. An empty
         // response splits into one empty string, which is skipped, so the list ends up empty.
-        string[] paneles = respuesta.Split(new string[] { "||" },
+        string[] datosAlumnos = respuesta.Split(new string[] { "||" },
             System.StringSplitOptions.None);
 
         //LISTA DE ALUMNOS VACIA
         Alumnos = new List<Alumno>();
 
         //RELLENAMOS UNA ESTRUCTURA DE DATOS CON TODOS LOS ALUMNOS
-        foreach (string alumno in paneles)
+        foreach (string datosAlumno in datosAlumnos)
         {
-            if (alumno.Length > 0)
+            if (datosAlumno.Length > 0)
             {
-                string[] data = alumno.Split('|');
+                string[] data = datosAlumno.Split('|');
 
 
                 Alumno a = new Alumno();
@@ -606,13 +606,13 @@ public class ProfeAlumnosScr : MonoBehaviour
         int longitudPass = 9;
 
         //generar caracteres aleatorios de un tipo
-        string set1 = "!@#$%+=";
-        int numCaracteresTipo1 = r.Next(1, 3);
-        // Digits 0 and 1 are left out, and set3 leaves out i, l and o, so neither case of those
+        string especiales = "!@#$%+=";
+        int numEspeciales = r.Next(1, 3);
+        // Digits 0 and 1 are left out, and letras leaves out i, l and o, so neither case of those
         // letters ever appears.
-        string set2 = "23456789";
-        int numCaracteresTipo2 = r.Next(2, 4);
-        string set3 = "abcdefghjkmnpqrstuvwxyz"; //minusculas
+        string numeros = "23456789";
+        int numNumeros = r.Next(2, 4);
+        string letras = "abcdefghjkmnpqrstuvwxyz"; //minusculas
 
         char[] chars = new char[longitudPass];
         List<int> indexesDisponibles = new List<int>();
@@ -622,9 +622,9 @@ public class ProfeAlumnosScr : MonoBehaviour
             indexesDisponibles.Add(i);
         }
 
-        for (int i = 0; i < numCaracteresTipo1; i++)
+        for (int i = 0; i < numEspeciales; i++)
         {
-            char caracter = set1[r.Next(0, set1.Length)];
+            char caracter = especiales[r.Next(0, especiales.Length)];
             // Positions are drawn without replacement from indexesDisponibles, so each of the 9
             // slots is written exactly once.
             int pos = indexesDisponibles[r.Next(0, indexesDisponibles.Count)];
@@ -632,9 +632,9 @@ public class ProfeAlumnosScr : MonoBehaviour
             chars[pos] = caracter;
         }
 
-        for (int i = 0; i < numCaracteresTipo2; i++)
+        for (int i = 0; i < numNumeros; i++)
         {
-            char caracter = set2[r.Next(0, set2.Length)];
+            char caracter = numeros[r.Next(0, numeros.Length)];
             int pos = indexesDisponibles[r.Next(0, indexesDisponibles.Count)];
             indexesDisponibles.Remove(pos);
             chars[pos] = caracter;
@@ -644,13 +644,12 @@ public class ProfeAlumnosScr : MonoBehaviour
         // odds.
         while (indexesDisponibles.Count > 0)
         {
-            char caracter = set3[r.Next(0, set3.Length)];
+            char caracter = letras[r.Next(0, letras.Length)];
 
             int pos = indexesDisponibles[r.Next(0, indexesDisponibles.Count)];
             indexesDisponibles.Remove(pos);
 
-            char cartototal = r.Next(0, 2) == 0 ? caracter : caracter.ToString().ToUpper()[0];
-            chars[pos] = cartototal;
+            chars[pos] = r.Next(0, 2) == 0 ? caracter : caracter.ToString().ToUpper()[0];
 
         }
 
