@@ -407,8 +407,7 @@ public class AlumnosScr : MonoBehaviour {
             availablePlaces.Remove(iUsar);
             // This is the upper/lower case choice; the alphabet omits i, l and o in either case,
             // and the digits omit 0 and 1.
-            char toStore = random.Next(0, 2) == 0 ? cUsar : cUsar.ToString().ToUpper()[0];
-            password[iUsar] = toStore;
+            password[iUsar] = random.Next(0, 2) == 0 ? cUsar : cUsar.ToString().ToUpper()[0];
         }
         string pass = new string(password);
         EditPassword.transform.parent.gameObject.GetComponent<InputField>().text = pass;

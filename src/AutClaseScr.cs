@@ -319,9 +319,8 @@ public class AutClaseScr : MonoBehaviour {
             return;
         }
         // COMPROBACIÓN DE RESULTADO POSITIVO
-		int resultado;
         // Any integer reply counts as a successful insert.
-        if ( int.TryParse( respuesta, out resultado ) ) {
+        if ( int.TryParse( respuesta, out _ ) ) {
             PulsarBotonBuscar();
             CanvasEdit.gameObject.SetActive(false);
             return;
@@ -421,8 +420,7 @@ public class AutClaseScr : MonoBehaviour {
     }
 
     private IEnumerator AccesoDB_Post( string urlSesionPhp, WWWForm formSesion, Action<string> callback = null ) {
-        string value;
-        value = "ERROR";
+        string value = "ERROR";
         try {
             using UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion);
             yield return www.SendWebRequest();

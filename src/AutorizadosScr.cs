@@ -433,10 +433,9 @@ public class AutorizadosScr : MonoBehaviour
 
 
 
-		int resultado;
 		// A numeric reply counts as a successful insert. As after update and delete, the list is
 		// searched again.
-		if (Int32.TryParse(respuesta, out resultado))
+		if (Int32.TryParse(respuesta, out _))
 		{
 			PulsarBotonBuscar();
 			CanvasEdit.gameObject.SetActive(false);

@@ -453,7 +453,7 @@ public class ColegiosScr : MonoBehaviour
             TextEditStatus.gameObject.SetActive(true);
             return;
         }
-        else if(Int32.TryParse(respuesta, out int n))
+        else if(Int32.TryParse(respuesta, out _))
         {
             PulsarBotonBuscar();
             CanvasEdit.gameObject.SetActive(false);

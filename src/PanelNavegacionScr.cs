@@ -9,7 +9,7 @@ public class PanelNavegacionScr : MonoBehaviour{
     void Awake()
     {
         if (BotonAutorizarListas != null)
-            BotonAutorizarListas.gameObject.SetActive(SesionScr.NivelAdmin == 2);
+            BotonAutorizarListas.SetActive(SesionScr.NivelAdmin == 2);
     }
 
     void Start(){

@@ -363,9 +363,7 @@ public class ProfeAlumnosScr : MonoBehaviour
         int totalretossuperados = ((nivel - 1) * 8) + (reto - 1);
 
         //total 32
-        float resultado = totalretossuperados / 32f;
-
-        return resultado;
+        return totalretossuperados / 32f;
     }
 
 
@@ -729,11 +727,9 @@ public class ProfeAlumnosScr : MonoBehaviour
 
     IEnumerator AccesoDB_Post(string urlSesionPhp, WWWForm formSesion, System.Action<string> callback = null)
     {
-        string rutapost = SesionScr.UrlBase + urlSesionPhp;
-
         string resultado = "ERROR";
 
-        using (UnityWebRequest www = UnityWebRequest.Post(rutapost, formSesion))
+        using (UnityWebRequest www = UnityWebRequest.Post(SesionScr.UrlBase + urlSesionPhp, formSesion))
         {
             yield return www.SendWebRequest();
 

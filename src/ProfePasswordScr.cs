@@ -126,9 +126,7 @@ public class ProfePasswordScr : MonoBehaviour
             int posicion = posiciones[rng.Next(0, posiciones.Count)];
             posiciones.Remove(posicion);
 
-            char caracterFinal = (rng.Next(0, 2) == 0) ? caracter : char.ToUpper(caracter);
-
-            password[posicion] = caracterFinal;
+            password[posicion] = (rng.Next(0, 2) == 0) ? caracter : char.ToUpper(caracter);
         }
 
         string pass = new string(password);

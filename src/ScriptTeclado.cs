@@ -36,7 +36,7 @@ public class ScriptTeclado : MonoBehaviour{
                 ProximaEsTilde = true;
                 break;
             case ".":
-                CampoModificar.text += EsMayus ? "." : ".";
+                CampoModificar.text += ".";
                 if (!EsMayus) { EsMayus = true; CambiarEstadosMayus(); }
                 break;
             case "a":
