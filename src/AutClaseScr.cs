@@ -45,9 +45,9 @@ public class AutClaseScr : MonoBehaviour {
 
     PanelEmailAuth PanelSeleccionado;
     SesionScr.TipoEdicion Edicion;
-    string filtroEmailClean;
-    string filtroHabilitadoStr;
-    string filtroRolStr;
+    string editEmailClean;
+    string editHabilitadoStr;
+    string editRolStr;
 
     void Awake () {
 		TextTitulo.text = "USUARIOS AUTORIZADOS\n"+ SesionScr.ClaseSeleccionada.NombreClase;
@@ -268,16 +268,16 @@ public class AutClaseScr : MonoBehaviour {
     // Con Toggle no requiero validación añadida
 
     public void PulsarBotonGuardar() {
-        filtroEmailClean = EditEmail.text.Replace( '|', ' ' ).Replace( ':', ' ' );
-        filtroHabilitadoStr = ToggleHabilitado.isOn ? "1" : "0";
+        editEmailClean = EditEmail.text.Replace( '|', ' ' ).Replace( ':', ' ' );
+        editHabilitadoStr = ToggleHabilitado.isOn ? "1" : "0";
         // The role comes from ToggleEsProfesor alone: "1" for teacher, "0" otherwise.
         // ToggleEsAlumno is not read.
-        filtroRolStr = ToggleEsProfesor.isOn ? "1" : "0";
-        if (String.IsNullOrEmpty(filtroEmailClean)) {
+        editRolStr = ToggleEsProfesor.isOn ? "1" : "0";
+        if (String.IsNullOrEmpty(editEmailClean)) {
             TextEditStatus.text = "Se debe rellenar el email";
             TextEditStatus.gameObject.SetActive(true);
 			return;
-        } else if ( !Regex.IsMatch( filtroEmailClean.ToLower(), @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$" ) ) {
+        } else if ( !Regex.IsMatch( editEmailClean.ToLower(), @"^([\w-\.+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$" ) ) {
             TextEditStatus.text = "El formato del email no es válido";
             TextEditStatus.gameObject.SetActive(true);
 			return;
@@ -300,10 +300,10 @@ public class AutClaseScr : MonoBehaviour {
 		WWWForm formSesion = new WWWForm();
 		formSesion.AddField("IdAdmin", SesionScr.IdAdmin );
 		formSesion.AddField("TokenSesion", SesionScr.TokenSesion );
-        formSesion.AddField("Email", filtroEmailClean );
+        formSesion.AddField("Email", editEmailClean );
         formSesion.AddField("IdClase", SesionScr.ClaseSeleccionada.Id );
-        formSesion.AddField("Habilitado", filtroHabilitadoStr);
-        formSesion.AddField("EsProfesor", filtroRolStr);
+        formSesion.AddField("Habilitado", editHabilitadoStr);
+        formSesion.AddField("EsProfesor", editRolStr);
         StartCoroutine(AccesoDB_Post("EmoAdmAuthPOST.php", formSesion, GuardarEmailAuth_Callback));
     }
 
@@ -338,9 +338,9 @@ public class AutClaseScr : MonoBehaviour {
 		formSesion.AddField("TokenSesion", SesionScr.TokenSesion );
         // The row is identified by the stored email. The email field is locked while editing.
         formSesion.AddField("Email", PanelSeleccionado.EmailAuth.Email );
-        Debug.Log("ANTES DE ACTUALIZAR EL VALOR DE HAABILITADO ES: "+filtroHabilitadoStr);
-        formSesion.AddField("Habilitado", filtroHabilitadoStr);
-        formSesion.AddField("EsProfesor", filtroRolStr);
+        Debug.Log("ANTES DE ACTUALIZAR EL VALOR DE HAABILITADO ES: "+editHabilitadoStr);
+        formSesion.AddField("Habilitado", editHabilitadoStr);
+        formSesion.AddField("EsProfesor", editRolStr);
         StartCoroutine(AccesoDB_Post("EmoAdmAuthUPD.php", formSesion, ActualizarEmailAuth_Callback));
     }
 

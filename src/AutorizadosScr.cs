@@ -369,13 +369,13 @@ public class AutorizadosScr : MonoBehaviour
 	{
 		// The fields are stored on the instance because the save methods run later and read them,
 		// not the toggles.
-		filtroEmailClean = EditEmail.text.Replace('|', ' ').Replace(':', ' ');
+		editEmailClean = EditEmail.text.Replace('|', ' ').Replace(':', ' ');
 
-		filtroHabilitadoStr = ToggleHabilitado.isOn ? "1" : "0";
+		editHabilitadoStr = ToggleHabilitado.isOn ? "1" : "0";
 		// The role is taken only from the teacher toggle; any other state is sent as student (0).
-		filtroRolStr = ToggleEsProfesor.isOn ? "1" : "0";
+		editRolStr = ToggleEsProfesor.isOn ? "1" : "0";
 
-		if (string.IsNullOrEmpty(filtroEmailClean))
+		if (string.IsNullOrEmpty(editEmailClean))
 		{
 			TextEditStatus.text = "Se debe rellenar el email";
 			TextEditStatus.gameObject.SetActive(true);
@@ -401,7 +401,7 @@ public class AutorizadosScr : MonoBehaviour
 	}
 
 	// Guardar el email autorizado nuevo
-	string filtroEmailClean, filtroHabilitadoStr, filtroRolStr;
+	string editEmailClean, editHabilitadoStr, editRolStr;
 	void GuardarEmailAuth()
 	{
 		TextEditStatus.text = "Guardando...";
@@ -410,9 +410,9 @@ public class AutorizadosScr : MonoBehaviour
 		WWWForm form = new WWWForm();
 		form.AddField("IdAdmin", SesionScr.IdAdmin);
 		form.AddField("TokenSesion", SesionScr.TokenSesion);
-		form.AddField("Email", filtroEmailClean);
-		form.AddField("Habilitado", filtroHabilitadoStr);
-		form.AddField("EsProfesor", filtroRolStr);
+		form.AddField("Email", editEmailClean);
+		form.AddField("Habilitado", editHabilitadoStr);
+		form.AddField("EsProfesor", editRolStr);
 
 		StartCoroutine(AccesoDB_Post("EmoAdmAuthPOST.php", form, GuardarEmailAuth_Callback));
 	}
@@ -461,9 +461,9 @@ public class AutorizadosScr : MonoBehaviour
 		// The email sent is the one stored on the selected row, not the input text, because the
 		// edit field is locked.
 		form.AddField("Email", PanelSeleccionado.EmailAuth.Email);
-		Debug.Log("ANTES DE ACTUALIZAR EL VALOR DE HAABILITADO ES: " + filtroHabilitadoStr);
-		form.AddField("Habilitado", filtroHabilitadoStr);
-		form.AddField("EsProfesor", filtroRolStr);
+		Debug.Log("ANTES DE ACTUALIZAR EL VALOR DE HAABILITADO ES: " + editHabilitadoStr);
+		form.AddField("Habilitado", editHabilitadoStr);
+		form.AddField("EsProfesor", editRolStr);
 
 		StartCoroutine(AccesoDB_Post("EmoAdmAuthUPD.php", form, ActualizarEmailAuth_Callback));
 	}
